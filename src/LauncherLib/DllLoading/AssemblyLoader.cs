@@ -22,16 +22,16 @@ namespace Sap.Plc.LauncherLib.DllLoading
             {
                 assembly = LoadAssembly(path);
             }
-            var interfaceInstances = GetTypes<TInterface>(assembly);
-            if (interfaceInstances.Count <= 0)
+            var contractTypes = GetTypes<TInterface>(assembly);
+            if (contractTypes.Count <= 0)
             {
                 throw new EntryPointNotFoundException($"No class with the interface {typeof(TInterface)} is available in the " +
                                                       $"assembly {assembly.FullName}. The class must be not abstract, public, " +
                                                       $"derive from MarshalByRef and have a parameterless constructor.");
             }
-            var instanceOfContract = interfaceInstances.First();
+            var contractType = contractTypes.First();
 
-            return (TInterface)Activator.CreateInstance(instanceOfContract);
+            return (TInterface)Activator.CreateInstance(contractType);
         }
 
         /// <summary>
