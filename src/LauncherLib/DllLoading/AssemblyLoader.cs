@@ -48,8 +48,7 @@ namespace Sap.Plc.LauncherLib.DllLoading
             //The runtime will select the already loaded assembly from the LoadedAssemblyList or
             //will parse it (and add it to the list) if it has not been loaded yet.
             //Since it does not parse the file itself, no locking on the file takes place.
-            Assembly assembly = AppDomain.CurrentDomain.Load(an);
-            return assembly;
+            return AppDomain.CurrentDomain.Load(an);
         }
         private static List<Type> GetTypes<T>(Assembly assembly)
         {
