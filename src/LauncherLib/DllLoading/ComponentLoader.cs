@@ -42,7 +42,7 @@ namespace Sap.Plc.LauncherLib.DllLoading
         {
             lock (lockObject)
             {
-                var assemblyLoader = this.assemblyLoader ?? CreateInstanceAndUnwrap();
+                var assemblyLoader = this.assemblyLoader ?? CreateAssemblyLoader();
                 var newInstance = assemblyLoader.Create<TClass>();
                 objects.Add(newInstance);
                 return newInstance;
@@ -89,7 +89,7 @@ namespace Sap.Plc.LauncherLib.DllLoading
                 }
             }
         }
-        private AssemblyLoader CreateInstanceAndUnwrap()
+        private AssemblyLoader CreateAssemblyLoader()
         {
             var assemblyLoaderType = typeof(AssemblyLoader);
             assemblyLoader = (AssemblyLoader)domain.CreateInstanceAndUnwrap(
